@@ -170,23 +170,6 @@ namespace PolarisView
     }
   }
 
-  public struct locationStruct
-  {
-    public int id;
-    public string name;
-    public float longitude;
-    public float latitude;
-    public int longDeg;
-    public int longMin;
-    public float longSec;
-    public int latDeg;
-    public int latMin;
-    public float latSec;
-    public string longDir;
-    public string latDir;
-    public int timezone;
-
-  }
   public class Node
   {
     public Node next;
