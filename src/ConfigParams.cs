@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 using System.Configuration;
@@ -28,10 +29,10 @@ namespace PolarisView
                 progCfg = ConfigurationManager.OpenExeConfiguration(
                     ConfigurationUserLevel.None);
 
-                // OpenExeConfiguration returns an object even when no .config file is on disk, so
-                // HasFile is what detects a missing file. Without this check the defaults would be
-                // used without any message.
-                if (progCfg.HasFile)
+                // OpenExeConfiguration returns an object even when no .config file is on disk, and
+                // under Mono its HasFile is true then too, so the file itself is looked for. Without
+                // this check the defaults would be used without any message.
+                if (File.Exists(progCfg.FilePath))
                 {
                     if (!ReadParams())
                     {
