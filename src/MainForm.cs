@@ -6,7 +6,7 @@ namespace PolarisView
 {
     /// <summary>
     /// The program's window: the running clock, where Polaris stands around the pole, the site
-    /// drop-down and the two preferences.
+    /// drop-down, the two preferences and the fields to add, modify and delete a site.
     /// </summary>
     class MainForm : Form
     {
@@ -27,6 +27,19 @@ namespace PolarisView
         internal Label gmstDegreesLabel;
         internal Label lmstDegreesLabel;
         internal Label hourAngleLabel;
+        internal TextBox nameTextBox;
+        internal NumericUpDown longDegUpDown;
+        internal NumericUpDown longMinUpDown;
+        internal NumericUpDown longSecUpDown;
+        internal ComboBox longDirComboBox;
+        internal NumericUpDown latDegUpDown;
+        internal NumericUpDown latMinUpDown;
+        internal NumericUpDown latSecUpDown;
+        internal ComboBox latDirComboBox;
+        internal NumericUpDown timezoneUpDown;
+        internal Button addButton;
+        internal Button modifyButton;
+        internal Button deleteButton;
 
         public MainForm(string locationFileName)
         {
@@ -47,7 +60,7 @@ namespace PolarisView
         private void InitializeComponent()
         {
             Text = "PolarisView";
-            ClientSize = new Size(580, 330);
+            ClientSize = new Size(580, 445);
             FormBorderStyle = FormBorderStyle.FixedSingle;
             MaximizeBox = false;
 
@@ -88,6 +101,34 @@ namespace PolarisView
             gmstDegreesLabel = AddField("GMST degrees", 200);
             lmstDegreesLabel = AddField("LMST degrees", 225);
             hourAngleLabel = AddField("Polaris hour angle", 250);
+
+            nameTextBox = new TextBox();
+            nameTextBox.SetBounds(130, 330, 180, 24);
+            Controls.Add(nameTextBox);
+            AddCaption("Site name", 330);
+
+            AddCaption("Longitude", 360);
+            longDegUpDown = AddUpDown(130, 360, 180, 0);
+            longMinUpDown = AddUpDown(185, 360, 59, 0);
+            longSecUpDown = AddUpDown(240, 360, 59.99m, 2);
+            longDirComboBox = AddChoice(310, 360, "E", "W");
+
+            AddCaption("Latitude", 390);
+            latDegUpDown = AddUpDown(130, 390, 90, 0);
+            latMinUpDown = AddUpDown(185, 390, 59, 0);
+            latSecUpDown = AddUpDown(240, 390, 59.99m, 2);
+            latDirComboBox = AddChoice(310, 390, "N", "S");
+
+            AddCaption("Timezone", 420);
+            timezoneUpDown = AddUpDown(130, 420, 14, 0);
+            timezoneUpDown.Minimum = -12;
+
+            addButton = AddButton("Add", 330);
+            addButton.Click += new EventHandler(addButton_Click);
+            modifyButton = AddButton("Modify", 365);
+            modifyButton.Click += new EventHandler(modifyButton_Click);
+            deleteButton = AddButton("Delete", 400);
+            deleteButton.Click += new EventHandler(deleteButton_Click);
         }
 
         /// <summary>
@@ -95,17 +136,51 @@ namespace PolarisView
         /// </summary>
         private Label AddField(string caption, int top)
         {
-            Label captionLabel = new Label();
-            captionLabel.Text = caption;
-            captionLabel.SetBounds(10, top, 120, 20);
+            AddCaption(caption, top);
 
             Label valueLabel = new Label();
             valueLabel.BorderStyle = BorderStyle.Fixed3D;
             valueLabel.SetBounds(130, top, 180, 20);
-
-            Controls.Add(captionLabel);
             Controls.Add(valueLabel);
             return valueLabel;
+        }
+
+        private void AddCaption(string caption, int top)
+        {
+            Label captionLabel = new Label();
+            captionLabel.Text = caption;
+            captionLabel.SetBounds(10, top, 120, 20);
+            Controls.Add(captionLabel);
+        }
+
+        private NumericUpDown AddUpDown(int left, int top, decimal maximum, int decimalPlaces)
+        {
+            NumericUpDown upDown = new NumericUpDown();
+            upDown.Maximum = maximum;
+            upDown.DecimalPlaces = decimalPlaces;
+            upDown.SetBounds(left, top, decimalPlaces == 0 ? 50 : 65, 24);
+            Controls.Add(upDown);
+            return upDown;
+        }
+
+        private ComboBox AddChoice(int left, int top, params string[] choices)
+        {
+            ComboBox choice = new ComboBox();
+            choice.DropDownStyle = ComboBoxStyle.DropDownList;
+            choice.Items.AddRange(choices);
+            choice.SelectedIndex = 0;
+            choice.SetBounds(left, top, 45, 24);
+            Controls.Add(choice);
+            return choice;
+        }
+
+        private Button AddButton(string text, int top)
+        {
+            Button button = new Button();
+            button.Text = text;
+            button.SetBounds(450, top, 120, 28);
+            Controls.Add(button);
+            return button;
         }
 
         /// <summary>
@@ -217,6 +292,70 @@ namespace PolarisView
             clock.latitude = location.latitude;
             clock.gmtOffset = location.timezone;
             ConfigParams.defaultLocationIndex = idx;
+
+            nameTextBox.Text = location.name;
+            longDegUpDown.Value = location.longDeg;
+            longMinUpDown.Value = location.longMin;
+            longSecUpDown.Value = (decimal)location.longSec;
+            longDirComboBox.SelectedItem = location.longDir;
+            latDegUpDown.Value = location.latDeg;
+            latMinUpDown.Value = location.latMin;
+            latSecUpDown.Value = (decimal)location.latSec;
+            latDirComboBox.SelectedItem = location.latDir;
+            timezoneUpDown.Value = location.timezone;
+        }
+
+        /// <summary>
+        /// The site in the fields. Its decimal longitude and latitude are left for readLocations
+        /// to work out when the saved file is read again.
+        /// </summary>
+        private locationStruct LocationFromFields()
+        {
+            locationStruct location = new locationStruct();
+            location.name = nameTextBox.Text;
+            location.longDeg = (int)longDegUpDown.Value;
+            location.longMin = (int)longMinUpDown.Value;
+            location.longSec = (float)longSecUpDown.Value;
+            location.longDir = (string)longDirComboBox.SelectedItem;
+            location.latDeg = (int)latDegUpDown.Value;
+            location.latMin = (int)latMinUpDown.Value;
+            location.latSec = (float)latSecUpDown.Value;
+            location.latDir = (string)latDirComboBox.SelectedItem;
+            location.timezone = (int)timezoneUpDown.Value;
+            return location;
+        }
+
+        private void addButton_Click(object sender, EventArgs e)
+        {
+            Locations.locationList.AddNode(LocationFromFields());
+            Locations.saveLocation(locationFileName);
+            Locations.readLocations(locationFileName);
+            FillLocations(Locations.locationList.GetLocationCount() - 1);
+        }
+
+        /// <summary>
+        /// ModifyNthLocation keeps the site's name and takes its coordinates and timezone.
+        /// </summary>
+        private void modifyButton_Click(object sender, EventArgs e)
+        {
+            int idx = locationComboBox.SelectedIndex;
+            locationStruct location = LocationFromFields();
+
+            Locations.locationList.ModifyNthLocation(idx, ref location);
+            Locations.saveLocation(locationFileName);
+            Locations.readLocations(locationFileName);
+            FillLocations(idx);
+        }
+
+        /// <summary>
+        /// deleteLocation writes the file and reads it again itself.
+        /// </summary>
+        private void deleteButton_Click(object sender, EventArgs e)
+        {
+            int idx = locationComboBox.SelectedIndex;
+
+            Locations.deleteLocation(idx, locationFileName);
+            FillLocations(Math.Min(idx, Locations.locationList.GetLocationCount() - 1));
         }
 
         private void daylightSavingsCheckBox_CheckedChanged(object sender, EventArgs e)
