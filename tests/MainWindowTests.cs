@@ -18,8 +18,7 @@ namespace PolarisView.Tests
             ConfigParams.defaultLocationIndex = defaultLocation;
             ConfigParams.daylightSavings = true;
             ConfigParams.polarFinderView = false;
-            MainForm form = Ui.Open(Ui.CopyOfSiteFile());
-            try
+            Ui.WithWindow(Ui.CopyOfSiteFile(), form =>
             {
                 Assert.Equal(new[] { "Kitt Peak National Observatory", "Royal Observatory Greenwich",
                     "Paris Observatory" }, form.locationComboBox.Items.Cast<string>());
@@ -27,11 +26,7 @@ namespace PolarisView.Tests
                 Assert.True(form.daylightSavingsCheckBox.Checked);
                 Assert.False(form.polarFinderViewCheckBox.Checked);
                 Assert.True(Ui.WaitFor(() => form.clock.ClockIsRunning));
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         [Fact]
@@ -39,8 +34,7 @@ namespace PolarisView.Tests
         {
             ConfigParams.defaultLocationIndex = 2;
             ConfigParams.daylightSavings = false;
-            MainForm form = Ui.Open(Ui.CopyOfSiteFile());
-            try
+            Ui.WithWindow(Ui.CopyOfSiteFile(), form =>
             {
                 Assert.True(Ui.WaitFor(() => form.localTimeLabel.Text != ""));
                 string first = form.localTimeLabel.Text;
@@ -59,19 +53,14 @@ namespace PolarisView.Tests
                 Assert.Equal(lmst / 15.0, TimeSpan.Parse(form.localSiderealTimeLabel.Text).TotalHours,
                     0.001);
                 Assert.Equal(lmst - 37.95958333, double.Parse(form.hourAngleLabel.Text), 0.001);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         [Fact]
         public void PolarisStandsAtItsHourAngleAndTheFinderViewTurnsIt()
         {
             ConfigParams.polarFinderView = false;
-            MainForm form = Ui.Open(Ui.CopyOfSiteFile());
-            try
+            Ui.WithWindow(Ui.CopyOfSiteFile(), form =>
             {
                 Assert.True(Ui.WaitFor(() => form.hourAngleLabel.Text != ""));
                 double angle = double.Parse(form.hourAngleLabel.Text) * Math.PI / 180.0;
@@ -85,11 +74,7 @@ namespace PolarisView.Tests
                 PointF finder = PolarisFromPole(form.polarisPictureBox);
                 Assert.Equal(Math.Sin(angle), finder.X, 0.05);
                 Assert.Equal(Math.Cos(angle), finder.Y, 0.05);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         /// <summary>
@@ -124,8 +109,7 @@ namespace PolarisView.Tests
         public void ChoosingASiteSetsTheClockAndTheDefaultLocation()
         {
             ConfigParams.defaultLocationIndex = 2;
-            MainForm form = Ui.Open(Ui.CopyOfSiteFile());
-            try
+            Ui.WithWindow(Ui.CopyOfSiteFile(), form =>
             {
                 form.locationComboBox.SelectedIndex = 0;
                 // Kitt Peak: 111 36' 00" W, 31 57' 30" N, GMT-7.
@@ -133,28 +117,19 @@ namespace PolarisView.Tests
                 Assert.Equal(31.958333, form.clock.latitude, 0.0001);
                 Assert.Equal(-7, form.clock.gmtOffset);
                 Assert.Equal(0, ConfigParams.defaultLocationIndex);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         [Fact]
         public void DaylightSavingsBoxSetsTheClockAndThePreference()
         {
             ConfigParams.daylightSavings = false;
-            MainForm form = Ui.Open(Ui.CopyOfSiteFile());
-            try
+            Ui.WithWindow(Ui.CopyOfSiteFile(), form =>
             {
                 form.daylightSavingsCheckBox.Checked = true;
                 Assert.True(form.clock.daylightSavings);
                 Assert.True(ConfigParams.daylightSavings);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         [Fact]

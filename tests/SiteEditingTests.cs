@@ -21,8 +21,7 @@ namespace PolarisView.Tests
         public void AddSavesTheSiteAndSelectsIt()
         {
             string siteFile = Ui.CopyOfSiteFile();
-            MainForm form = Ui.Open(siteFile);
-            try
+            Ui.WithWindow(siteFile, form =>
             {
                 form.nameTextBox.Text = "Mauna Kea";
                 form.longDegUpDown.Value = 155;
@@ -42,19 +41,14 @@ namespace PolarisView.Tests
                 Assert.Equal(-19.820556, form.clock.latitude, 0.0001);
                 Assert.Equal(-10, form.clock.gmtOffset);
                 FileHoldsTheListShown(siteFile, form);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         [Fact]
         public void ModifyKeepsTheNameAndSavesTheNewCoordinates()
         {
             string siteFile = Ui.CopyOfSiteFile();
-            MainForm form = Ui.Open(siteFile);
-            try
+            Ui.WithWindow(siteFile, form =>
             {
                 form.locationComboBox.SelectedIndex = 1;
                 Assert.Equal("Royal Observatory Greenwich", form.nameTextBox.Text);
@@ -74,11 +68,7 @@ namespace PolarisView.Tests
                 Assert.Equal(2, form.clock.gmtOffset);
                 FileHoldsTheListShown(siteFile, form);
                 Assert.Equal(2, Locations.locationList.GetNthLocation(1).timezone);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         [Theory]
@@ -87,8 +77,7 @@ namespace PolarisView.Tests
         public void DeleteSavesTheRestAndSelectsARemainingSite(int deleted, string selected)
         {
             string siteFile = Ui.CopyOfSiteFile();
-            MainForm form = Ui.Open(siteFile);
-            try
+            Ui.WithWindow(siteFile, form =>
             {
                 form.locationComboBox.SelectedIndex = deleted;
                 Assert.Equal(new[] { "Changes Saved" }, Ui.Captions(() => form.deleteButton.PerformClick()));
@@ -96,19 +85,14 @@ namespace PolarisView.Tests
                 Assert.Equal(2, form.locationComboBox.Items.Count);
                 Assert.Equal(selected, form.locationComboBox.Text);
                 FileHoldsTheListShown(siteFile, form);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
 
         [Fact]
         public void DeleteWithTheSiteFileGoneAsksWhetherToGoOn()
         {
             string siteFile = Ui.CopyOfSiteFile();
-            MainForm form = Ui.Open(siteFile);
-            try
+            Ui.WithWindow(siteFile, form =>
             {
                 File.Delete(siteFile);
                 form.locationComboBox.SelectedIndex = 0;
@@ -117,11 +101,7 @@ namespace PolarisView.Tests
                     Ui.Captions(() => form.deleteButton.PerformClick()));
                 Assert.Equal(2, form.locationComboBox.Items.Count);
                 FileHoldsTheListShown(siteFile, form);
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
     }
 }

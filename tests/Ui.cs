@@ -55,10 +55,27 @@ namespace PolarisView.Tests
         }
 
         /// <summary>
-        /// Runs act while a timer closes every window but the main one, and returns the captions of
-        /// the ones it closed.
+        /// Opens the main window on siteFile, hands it to use and closes it.
         /// </summary>
-        public static List<string> Captions(Action act)
+        public static void WithWindow(string siteFile, Action<MainForm> use)
+        {
+            MainForm form = Open(siteFile);
+            try
+            {
+                use(form);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// Runs act while a timer closes every window that comes up and keeps its caption. A main
+        /// window is left open unless useWindow is given; then, once it shows the time, useWindow
+        /// gets it, its answer is kept in place of the caption, and the window is closed.
+        /// </summary>
+        public static List<string> Captions(Action act, Func<MainForm, string> useWindow = null)
         {
             List<string> captions = new List<string>();
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
@@ -68,9 +85,15 @@ namespace PolarisView.Tests
                 {
                     foreach (Form open in new ArrayList(Application.OpenForms))
                     {
-                        if (!(open is MainForm))
+                        MainForm window = open as MainForm;
+                        if (window == null)
                         {
                             captions.Add(open.Text);
+                            open.Close();
+                        }
+                        else if (useWindow != null && window.localTimeLabel.Text != "")
+                        {
+                            captions.Add(useWindow(window));
                             open.Close();
                         }
                     }
@@ -82,9 +105,8 @@ namespace PolarisView.Tests
         }
 
         /// <summary>
-        /// Runs the program's Main in an AppDomain of its own whose config file is configFile. Once
-        /// the main window shows the time, useWindow gets it and the window is closed; every other
-        /// window is closed too. Returns what useWindow returned and the other windows' captions.
+        /// Runs the program's Main in an AppDomain of its own whose config file is configFile, with
+        /// its windows handled as Captions does, and returns what Captions kept.
         /// </summary>
         public static string[] RunProgram(string configFile, Func<MainForm, string> useWindow)
         {
@@ -103,25 +125,8 @@ namespace PolarisView.Tests
         {
             Func<MainForm, string> useWindow =
                 (Func<MainForm, string>)AppDomain.CurrentDomain.GetData("useWindow");
-            List<string> seen = new List<string>();
-            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
-            {
-                timer.Interval = 200;
-                timer.Tick += delegate
-                {
-                    foreach (Form open in new ArrayList(Application.OpenForms))
-                    {
-                        MainForm window = open as MainForm;
-                        if (window == null || window.localTimeLabel.Text != "")
-                        {
-                            seen.Add(window == null ? open.Text : useWindow(window));
-                            open.Close();
-                        }
-                    }
-                };
-                timer.Start();
-                typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
-            }
+            List<string> seen = Captions(() => typeof(MainForm).Assembly.EntryPoint.Invoke(null, null),
+                useWindow);
             AppDomain.CurrentDomain.SetData("seen", seen.ToArray());
         }
     }
