@@ -95,7 +95,7 @@ namespace PolarisView
             {
 
                 sERROR_MSG = sERROR_MSG + "\n" + ex.Message;
-                sERROR_MSG.Replace("\n", Environment.NewLine);
+                sERROR_MSG = sERROR_MSG.Replace("\n", Environment.NewLine);
 
                 MessageBox.Show(sERROR_MSG, sERROR_TITLE);
                 return false;

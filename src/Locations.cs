@@ -41,7 +41,8 @@ namespace PolarisView
 
         root = locationsXML.DocumentElement;
 
-        // Every child node is counted, including comments, and each one's position becomes its id.
+        // Every child node is counted, including comments, and each location's position among
+        // them becomes its id. Only nodes with children become sites.
         locationsCount = root.ChildNodes.Count;
         // Start Looping Through the Locations Nodes
         for (idxLocInc = 0; idxLocInc < locationsCount; idxLocInc++)
@@ -51,6 +52,10 @@ namespace PolarisView
           // Ignore Empty Nodes (shouldn't be any)
           if (location.HasChildNodes)
           {
+            // Each location starts from defaults (an empty name, zeros, east and north), so an
+            // element it lacks is not taken from the location before it.
+            tempLocation = new locationStruct();
+            tempLocation.name = "";
             // The id is the node's position under the root, not the id attribute written in the
             // file.
             tempLocation.id = idxLocInc;
@@ -123,9 +128,9 @@ namespace PolarisView
             {
               tempLocation.latitude = tempLocation.latitude * (-1);
             }
-          }
 
-          locationList.AddNode(tempLocation);
+            locationList.AddNode(tempLocation);
+          }
 
         }
       }
@@ -193,8 +198,8 @@ namespace PolarisView
             if (oneLocation.name != null)
             {
               sw.WriteLine("  <location id=\"" + idx + "\">");
-              // The ampersand is escaped so the name does not break the XML.
-              sw.WriteLine("    <name>" + oneLocation.name.Replace("&", "&amp;") + "</name>");
+              // The ampersand and angle brackets are escaped so the name does not break the XML.
+              sw.WriteLine("    <name>" + oneLocation.name.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</name>");
               sw.WriteLine("    <longDeg>" + oneLocation.longDeg.ToString() + "</longDeg>");
               sw.WriteLine("    <longMin>" + oneLocation.longMin.ToString() + "</longMin>");
               sw.WriteLine("    <longSec>" + oneLocation.longSec.ToString() + "</longSec>");
@@ -280,7 +285,7 @@ namespace PolarisView
         {
           // ids are renumbered from 0 in list order on every save.
           sw.WriteLine("  <location id=\"" + idx + "\">");
-          sw.WriteLine("    <name>" + oneLocation.name.Replace("&", "&amp;") + "</name>");
+          sw.WriteLine("    <name>" + oneLocation.name.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</name>");
           sw.WriteLine("    <longDeg>" + oneLocation.longDeg.ToString() + "</longDeg>");
           sw.WriteLine("    <longMin>" + oneLocation.longMin.ToString() + "</longMin>");
           sw.WriteLine("    <longSec>" + oneLocation.longSec.ToString() + "</longSec>");

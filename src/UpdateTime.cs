@@ -200,7 +200,7 @@ namespace PolarisView
 
 
             // degrees GMST
-            temp = dJ2000day / 36535.0;
+            temp = dJ2000day / 36525.0;
 
             // GMST
             dGMST = 280.46061837 + 360.98564736629 * dJ2000day + 0.0003875 *
