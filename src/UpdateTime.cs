@@ -61,7 +61,7 @@ namespace PolarisView
             string strTempGMTtime;
 
             // create an event arg and send it out on a local Time change
-            TimeEventArgs timeEventListener = new TimeEventArgs();
+            TimeEventArgs timeEventArgs = new TimeEventArgs();
 
             bClockIsRunning = true;
 
@@ -145,21 +145,21 @@ namespace PolarisView
 
                 // send the new time to the clk display
 
-                timeEventListener.j2000Day = dJ2000day;
-                timeEventListener.gmtTime = strGMTime;
-                timeEventListener.localTime = strLocalTime;
-                timeEventListener.gmstDegrees = dGMSTdeg;
-                timeEventListener.lmstDegrees = dLMSTdeg;
-                timeEventListener.hourAngle = dHa;
-                timeEventListener.LocSidrealTime = strLocalSiderealTime;
+                timeEventArgs.j2000Day = dJ2000day;
+                timeEventArgs.gmtTime = strGMTime;
+                timeEventArgs.localTime = strLocalTime;
+                timeEventArgs.gmstDegrees = dGMSTdeg;
+                timeEventArgs.lmstDegrees = dLMSTdeg;
+                timeEventArgs.hourAngle = dHa;
+                timeEventArgs.LocSidrealTime = strLocalSiderealTime;
                 // DayOfWeek gives its enum name, for example "Monday, March 4, 2024".
-                timeEventListener.LocDayOfYear = CurrentDateTime.DayOfWeek + ", " +
+                timeEventArgs.LocDayOfYear = CurrentDateTime.DayOfWeek + ", " +
                                                  monthName[iMonth] + " " + iDay + ", " + iYear;
 
                 // Handlers run on the clock thread, so a form must marshal to its UI thread before
                 // it touches controls.
                 if (TimeUpdatedEvent != null)
-                    TimeUpdatedEvent(this, timeEventListener);
+                    TimeUpdatedEvent(this, timeEventArgs);
 
                 // Time is read fresh on every pass, so a late wake-up skips a second instead of
                 // drifting.
