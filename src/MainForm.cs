@@ -223,7 +223,7 @@ namespace PolarisView
         /// </summary>
         private void clock_TimeUpdatedEvent(object sender, TimeEventArgs e)
         {
-            string[] values = { e.localTime, e.gmtTime, e.LocSidrealTime, e.LocDayOfYear,
+            string[] values = { e.localTime, e.gmtTime, e.LocSiderealTime, e.LocDate,
                                 e.j2000Day.ToString("F5"), e.gmstDegrees.ToString("F4"),
                                 e.lmstDegrees.ToString("F4"), e.hourAngle.ToString("F4") };
             double hourAngle = e.hourAngle;

@@ -31,8 +31,8 @@ namespace PolarisView
          public double hourAngle { get; set; }
          public double j2000Day { get; set; }
 
-         public String LocSidrealTime { get; set; }
-         public String LocDayOfYear { get; set; }
+         public String LocSiderealTime { get; set; }
+         public String LocDate { get; set; }
     }
 
 

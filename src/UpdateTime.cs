@@ -151,9 +151,9 @@ namespace PolarisView
                 timeEventArgs.gmstDegrees = dGMSTdeg;
                 timeEventArgs.lmstDegrees = dLMSTdeg;
                 timeEventArgs.hourAngle = dHa;
-                timeEventArgs.LocSidrealTime = strLocalSiderealTime;
+                timeEventArgs.LocSiderealTime = strLocalSiderealTime;
                 // DayOfWeek gives its enum name, for example "Monday, March 4, 2024".
-                timeEventArgs.LocDayOfYear = CurrentDateTime.DayOfWeek + ", " +
+                timeEventArgs.LocDate = CurrentDateTime.DayOfWeek + ", " +
                                                  monthName[iMonth] + " " + iDay + ", " + iYear;
 
                 // Handlers run on the clock thread, so a form must marshal to its UI thread before
