@@ -72,22 +72,22 @@ namespace PolarisView
     /// </summary>
     public locationStruct GetNthLocation(int idx)
     {
-      locationStruct thisIdx = new locationStruct();
+      locationStruct thisLoc = new locationStruct();
       int inc = 0;
 
       current = head;
       while (current != null)
       {
-        thisIdx = current.data;
+        thisLoc = current.data;
         if (inc == idx) break;
         current = current.next;
         inc++;
       }
 
-      // Reset idx
-      if (current == null) thisIdx = new locationStruct();
+      // Past the end: return an empty location
+      if (current == null) thisLoc = new locationStruct();
 
-      return thisIdx;
+      return thisLoc;
 
 
     }
