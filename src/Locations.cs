@@ -111,8 +111,8 @@ namespace PolarisView
 
             // Calculate Latitude and Longitude
             tempLocation.longitude = tempLocation.longDeg +
-                                     (float)(tempLocation.longMin / (float)60.0) +
-                                     (float)(tempLocation.longSec / (float)3600.0);
+                                     tempLocation.longMin / 60.0f +
+                                     tempLocation.longSec / 3600.0f;
 
             if (tempLocation.longDir == "W")
             {
@@ -120,8 +120,8 @@ namespace PolarisView
             }
 
             tempLocation.latitude = tempLocation.latDeg +
-                                    (float)(tempLocation.latMin / (float)60.0) +
-                                    (float)(tempLocation.latSec / (float)3600.0);
+                                    tempLocation.latMin / 60.0f +
+                                    tempLocation.latSec / 3600.0f;
 
             // Only the exact text "S" makes latitude negative. Any other value leaves it north.
             if (tempLocation.latDir == "S")
