@@ -96,16 +96,16 @@ namespace PolarisView
                 // date is not rolled over.
                 iGMThour = iHour + iGMThour;
 
-                int temp = iGMThour;
-                if (temp >= 24)
-                    temp = temp - 24;
-                else if (temp < 0)
-                    temp = temp + 24;
+                int displayedGMThour = iGMThour;
+                if (displayedGMThour >= 24)
+                    displayedGMThour = displayedGMThour - 24;
+                else if (displayedGMThour < 0)
+                    displayedGMThour = displayedGMThour + 24;
 
-                if (temp < 10)
-                    strTempGMTtime = ("0") + temp + ":";
+                if (displayedGMThour < 10)
+                    strTempGMTtime = ("0") + displayedGMThour + ":";
                 else
-                    strTempGMTtime = temp + ":";
+                    strTempGMTtime = displayedGMThour + ":";
 
                 if (iMin < 10)
                 {
@@ -196,15 +196,15 @@ namespace PolarisView
         {
             double dGMST;
             double dLMST;
-            double temp;
+            double centuries;
 
 
-            // degrees GMST
-            temp = dJ2000day / 36525.0;
+            // Julian centuries since J2000
+            centuries = dJ2000day / 36525.0;
 
             // GMST
             dGMST = 280.46061837 + 360.98564736629 * dJ2000day + 0.0003875 *
-                    (Math.Pow(temp, 2)) - 2.6 * Math.Pow(10.0, -8.0) * (Math.Pow(temp, 3));
+                    (Math.Pow(centuries, 2)) - 2.6 * Math.Pow(10.0, -8.0) * (Math.Pow(centuries, 3));
 
 
             // Local Mean Sidereal Time in degrees
@@ -223,20 +223,16 @@ namespace PolarisView
             dLMST /= 15.0;
 
 
-            int remainder;
-            remainder = (int)dLMST;
-            int hour = remainder;
-            double fraction = dLMST - remainder;
+            int hour = (int)dLMST;
+            double fraction = dLMST - hour;
 
             fraction = fraction * 60;
-            remainder = (int)fraction;
-            int min = remainder;
+            int min = (int)fraction;
             fraction = fraction - min;
 
             fraction = fraction * 60;
-            remainder = (int)fraction;
             // Seconds are truncated, not rounded, so the display never shows 60.
-            int sec = remainder;
+            int sec = (int)fraction;
 
             if (hour < 10)
                 strLocalSiderealTime = "0" + hour.ToString() + ":";
