@@ -18,9 +18,8 @@ namespace PolarisView
         /// </summary>
         public static bool InitParams()
         {
-            string sERROR_TITLE = "ERROR " + "PolarisView";
-            string sERROR_MSG = "The configuration file '" + "PolarisView.exe.config" +
-                                "' is missing or corrupt";
+            string sERROR_TITLE = "ERROR PolarisView";
+            string sERROR_MSG = "The configuration file 'PolarisView.exe.config' is missing or corrupt";
             Configuration progCfg;
 
             // Create Program Config Object
@@ -65,9 +64,8 @@ namespace PolarisView
         /// </summary>
         static bool ReadParams()
         {
-            string sERROR_TITLE = "ERROR " + "PolarisView";
-            string sERROR_MSG = "The configuration file '" + "PolarisView.exe.config" + 
-                                "' may be corrupt. ";
+            string sERROR_TITLE = "ERROR PolarisView";
+            string sERROR_MSG = "The configuration file 'PolarisView.exe.config' may be corrupt. ";
 
             try
             {
@@ -111,9 +109,8 @@ namespace PolarisView
         /// </summary>
         public static bool WriteParams()
         {
-            string sERROR_TITLE = "ERROR " + "PolarisView";
-            string sERROR_MSG = "Error trying to save settings to '" + 
-                "PolarisView.exe.config" + "'";
+            string sERROR_TITLE = "ERROR PolarisView";
+            string sERROR_MSG = "Error trying to save settings to 'PolarisView.exe.config'";
             Configuration progCFG;
             KeyValueConfigurationCollection progSettings;
 
